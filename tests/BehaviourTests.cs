@@ -122,6 +122,8 @@ public class BehaviourTests
     public void MapTilePlacesTilesAtTheirHeightWithSidesTowardLowerNeighbours()
     {
         World_Main world = NewWorld("MapTile");
+        // Plateaus then differ by more than the threshold, and walls with water appear whatever
+        // this run's string hashes make of the map.
         world.landHeight = 30;
         world.generationRegionWidth = world.generationRegionHeight = 40;
         world.gameObject.SendMessage("Update");

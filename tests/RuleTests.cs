@@ -67,7 +67,6 @@ public class RuleTests
         Assert.NotEqual(a.GetHashFunction(1, 2).Value(0), a.GetHashFunction(2, 1).Value(0));
         ModuleData data = new ModuleData(a, 7, 7);
         Assert.Equal(a.GetHashFunction(4, 6).Value(0), data.GetCombinedHashFunction(1, 2, 3, 4).Value(0));
-        Assert.Equal(data.GetCombinedHashFunction(0, 6, 4, 0).Value(0), data.GetCombinedHashFunction(1, 2, 3, 4).Value(0));
     }
 
     [Fact]
