@@ -38,12 +38,16 @@ public static class Program
         previewObject.SetActive(false);
 
         GameObject[] scene = { activator, worldObject, previewObject };
-        foreach (GameObject gameObject in scene) gameObject.SendMessage("Start");
+        void Send(string message)
+        {
+            foreach (GameObject gameObject in scene) gameObject.SendMessage(message);
+        }
+        Send("Start");
 
         for (int frame = 1; frame <= 5; frame++)
         {
             locator.position = new Vector3(frame * 3, 0, frame * 2);
-            foreach (GameObject gameObject in scene) gameObject.SendMessage("Update");
+            Send("Update");
             Console.WriteLine("Frame " + frame + ": locator at " + locator.position + ", " +
                               world.generatedContent.Cast<Transform>().Count() + " tiles, player at " + world.player.position);
         }
@@ -51,7 +55,7 @@ public static class Program
         foreach (string message in new[] { "OnDrawGizmos", "Calculate", "OnDrawGizmos", "Clear", "Test" })
         {
             Console.WriteLine("-- " + message);
-            foreach (GameObject gameObject in scene) gameObject.SendMessage(message);
+            Send(message);
         }
     }
 }

@@ -53,7 +53,7 @@ namespace UnityEngine
         public void SendMessage(string methodName)
         {
             if (!activeSelf) return;
-            foreach (Component component in components.ToArray())
+            foreach (Component component in components)
             {
                 MethodInfo method = component.GetType().GetMethod(methodName,
                     BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, System.Type.EmptyTypes);

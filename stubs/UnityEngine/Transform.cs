@@ -16,7 +16,9 @@ namespace UnityEngine
 
         public Matrix4x4 localToWorldMatrix =>
             Matrix4x4.CreateScale(localScale) * Matrix4x4.CreateFromQuaternion(localRotation) *
-            Matrix4x4.CreateTranslation(localPosition) * (parent == null ? Matrix4x4.Identity : parent.localToWorldMatrix);
+            Matrix4x4.CreateTranslation(localPosition) * parentToWorldMatrix;
+
+        private Matrix4x4 parentToWorldMatrix => parent == null ? Matrix4x4.Identity : parent.localToWorldMatrix;
 
         /// <summary>World space, through the parent chain.</summary>
         public Vector3 position
@@ -38,7 +40,7 @@ namespace UnityEngine
             parent = newParent;
             newParent?.children.Add(this);
             if (!worldPositionStays) return;
-            Matrix4x4.Invert(newParent == null ? Matrix4x4.Identity : newParent.localToWorldMatrix, out Matrix4x4 parentToLocal);
+            Matrix4x4.Invert(parentToWorldMatrix, out Matrix4x4 parentToLocal);
             Matrix4x4.Decompose(world * parentToLocal, out System.Numerics.Vector3 scale,
                 out System.Numerics.Quaternion rotation, out System.Numerics.Vector3 translation);
             localScale = scale;
@@ -48,7 +50,7 @@ namespace UnityEngine
 
         public IEnumerator GetEnumerator()
         {
-            return children.ToArray().GetEnumerator();
+            return children.GetEnumerator();
         }
     }
 }
