@@ -85,8 +85,8 @@ public class World_Main : MonoBehaviour
 
     protected void Update()
     {
-        var currentlyTravelledX = Mathf.Abs(currentX - lastCalculationX);
-        var currentlyTravelledZ = Mathf.Abs(currentZ - lastCalculationZ);
+        var currentlyTravelledX = System.Math.Abs((long)currentX - lastCalculationX);
+        var currentlyTravelledZ = System.Math.Abs((long)currentZ - lastCalculationZ);
         // Regenerates only after moving half the safe size along either axis. With a safe width of
         // 10, that means 5 tiles.
         if (currentlyTravelledX < generationRegionSafeWidth / 2 &&

@@ -116,6 +116,12 @@ public class BehaviourTests
         Assert.Equal(kept, moved.Intersect(first));
         Assert.All(first.Except(kept), tile => Assert.Null(tile.parent));
         Assert.Equal(Enumerable.Range(-5, 20), moved.Select(tile => tile.GetComponent<Tile>().x).Distinct().OrderBy(x => x));
+
+        // A locator that starts at -1 is as far from the unset last calculation as any other.
+        World_Main fromMinusOne = NewWorld("SimpleTile");
+        fromMinusOne.locator.position = new Vector3(-1, 0, -1);
+        fromMinusOne.gameObject.SendMessage("Update");
+        Assert.Equal(400, Tiles(fromMinusOne).Length);
     }
 
     [Fact]

@@ -20,10 +20,9 @@ namespace LayeredPCG
         public HashFunction GetHashFunction(int x, int y)
         {
             int hashCode = 17;
-            hashCode = hashCode * 31 + x;
-            hashCode = hashCode * 31 + y;
             hashCode = hashCode * 31 + name.GetHashCode();
-            return new XXHash(hashCode);
+            // xxHash mixes the cell in, where a plain sum gives (x + 1, y - 31) the seed of (x, y).
+            return new XXHash((int)new XXHash(hashCode).GetHash(x, y));
         }
     }
 }
