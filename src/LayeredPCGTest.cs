@@ -53,8 +53,8 @@ public class LayeredPCGTest : MonoBehaviour
             {
                 // Index 0 and 1 give separate hashed values for each point's two coordinates,
                 // relative to the cell.
-                float px = (float)hashFunction.Value(i, 0);
-                float py = (float)hashFunction.Value(i, 1);
+                float px = hashFunction.Value(i, 0);
+                float py = hashFunction.Value(i, 1);
                 pointCloud.Add(new Vector2(px, py));
             }
             moduleData.data = pointCloud;
@@ -86,7 +86,7 @@ public class LayeredPCGTest : MonoBehaviour
                 Vector2 pointInSpace = new Vector2(localPoint.x + moduleData.x, localPoint.y + moduleData.y);
                 // The result stays cell-local: the original point plus the summed push from all
                 // points around it.
-                pointCloud.Add(localPoint + (Vector2)otherPointCloud.Sum(delegate(Vector2 otherPointInSpace)
+                pointCloud.Add(localPoint + otherPointCloud.Sum(delegate(Vector2 otherPointInSpace)
                 {
                     float dist = (pointInSpace - otherPointInSpace).magnitude;
                     // The own cell is in the 3x3 block, so each point meets itself at distance

@@ -119,13 +119,11 @@ public class World_Main : MonoBehaviour
         var tilesToRemove = new LinkedList<Tile>();
 
 
-        var count = 0;
         foreach (Transform child in generatedContent)
         {
             var tile = child.GetComponent<Tile>();
             // Children without a Tile component are left alone.
             if (tile == null) continue;
-            count++;
             tilesToRemove.AddLast(tile);
         }
 
@@ -143,7 +141,6 @@ public class World_Main : MonoBehaviour
         {
             Tile tileComponent = null;
             var currentNode = tilesToRemove.First;
-            var currentIndex = 0;
             while (currentNode != null)
             {
                 var tile = currentNode.Value;
@@ -157,7 +154,6 @@ public class World_Main : MonoBehaviour
                 }
 
                 currentNode = currentNode.Next;
-                currentIndex++;
             }
 
             // A tile that already exists is kept as it is and is not rebuilt.
