@@ -183,10 +183,10 @@ public class World_Main : MonoBehaviour
                 // Side 0 turns -90 degrees, side 1 turns 0, side 2 turns 90 and side 3 turns 180.
                 var rotation = Quaternion.Euler(0, (i / 4f * 360f) - 90, 0);
 
-                var gameObject = TileInfo.DoesIndexHaveDirection(tileInfo.waterIndex, i)
+                var sidePrefab = TileInfo.DoesIndexHaveDirection(tileInfo.waterIndex, i)
                     ? tileAssets.grasstiles_water_dirt_side_with_water
                     : tileAssets.grasstiles_water_dirt_side;
-                var side = Instantiate(gameObject);
+                var side = Instantiate(sidePrefab);
                 side.transform.SetParent(tileObject.transform, false);
 
                 side.transform.localPosition = new Vector3(posX, posY, posZ);
@@ -354,7 +354,7 @@ public class World_Main : MonoBehaviour
 
         environment.AddModule(new Module("TileSides", moduleData =>
         {
-            var sideWater = new bool[4];
+            var sideWall = new bool[4];
 
             var currentX = moduleData.x;
             var currentY = moduleData.y;
@@ -374,10 +374,10 @@ public class World_Main : MonoBehaviour
                     .GetDataAs<float>();
                 // A wall is flagged only on the higher tile, when the neighbour is lower by more
                 // than sideWallThreshold. The lower tile gets no wall on the shared edge.
-                if (height < currentHeight - sideWallThreshold) sideWater[i] = true; // Different height difference
+                if (height < currentHeight - sideWallThreshold) sideWall[i] = true; // Different height difference
             }
 
-            moduleData.data = TileInfo.GetIndex(sideWater[0], sideWater[1], sideWater[2], sideWater[3]);
+            moduleData.data = TileInfo.GetIndex(sideWall[0], sideWall[1], sideWall[2], sideWall[3]);
         }));
 
         environment.AddModule(new Module("TileTree", moduleData =>
